@@ -13,7 +13,6 @@ using Newtonsoft.Json;
 
 namespace APPToProcore
 {
-    using AstaProgressTool;
     #region "Project_PC"
     class Company
     {

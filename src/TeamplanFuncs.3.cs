@@ -7,8 +7,6 @@ using System.Net.Http;
 using System.Net.NetworkInformation;
 using System.Security.Cryptography;
 using System.Windows.Forms;
-using static APPToProcore.Backup;
-using static APPToProcore.VNext;
 using Calendar = Teamplan.Calendar;
 
 namespace APPToProcore

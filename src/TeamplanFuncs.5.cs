@@ -1,4 +1,3 @@
-using static Shared.Functions;
 using Shared;
 using System;
 using System.Collections.Generic;
@@ -72,7 +71,7 @@ namespace APPToProcore
             {
                 // The summary task is looked up by the stored project id; the three UDFs and the
                 // save must all succeed for true to be returned.
-                ExpandedTask summaryTask = Prj.ObjectFromID(ST.Asta_ProjectID);
+                ExpandedTask summaryTask = Prj.ObjectFromID(ST.Mirilio_ProjectID);
 
                 summaryTask.SetUDF(ProcoreDisplayUDFName, ST.PC_ProjectNumber);
                 summaryTask.SetUDF(CompanyIDUDFName, ST.PC_CompanyID.ToString());

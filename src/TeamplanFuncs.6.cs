@@ -2,7 +2,6 @@ using System.CodeDom.Compiler;
 using APPToProcore;
 using System.Windows.Forms;
 using Microsoft;
-using APPToProcore.Teamplan;
 namespace APPToProcore
 {
 	internal static partial class TeamplanFuncs

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using static Teamplan.SdmTable;
-using static Teamplan.Shared;
+using Teamplan;
+using Shared;
 
 
 namespace APPToProcore
@@ -39,22 +39,22 @@ namespace APPToProcore
 
         public static void ClearProcoreIdToMap()
         {
-            MirilioToProcoreIDs.Clear();
+            AstaToProcoreIDs.Clear();
         }
 
         public static void AddProcoreIdToMap(string MirilioID, string ProcoreID)
         {
             // The first ID added for a key is kept, and later duplicates are ignored without any
             // error.
-            if (MirilioToProcoreIDs.ContainsKey(MirilioID))
+            if (AstaToProcoreIDs.ContainsKey(MirilioID))
                 return;
-            MirilioToProcoreIDs.Add(MirilioID, ProcoreID);
+            AstaToProcoreIDs.Add(MirilioID, ProcoreID);
         }
 
         public static string GetProcoreId(string MirilioId)
         {
             // An unknown ID gives an empty string rather than an exception.
-            return !MirilioToProcoreIDs.ContainsKey(MirilioId) ? string.Empty : MirilioToProcoreIDs[MirilioId];
+            return !AstaToProcoreIDs.ContainsKey(MirilioId) ? string.Empty : AstaToProcoreIDs[MirilioId];
         }
         public static void ProcoreIDMap_AddResources(List<Resource_pc> PCResources)
         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
+using System.Security;
 using System.Security.Permissions;
 using System.IO;
 using Microsoft.Win32;

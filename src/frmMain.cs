@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using Teamplan;
-using Logging;
+using static APPToProcore.Logging;
 
 namespace APPToProcore
 {
@@ -588,7 +588,7 @@ namespace APPToProcore
             TeamplanFuncs.ProcoreIDMap_AddTasks(AllExistingPCTasks);
 
             LogInternal("Reading Tasks in Powerproject", DateTime.Now.ToLongTimeString(), MessageType.eInformation);
-            List<Task_pc> MirilioTasks = TeamplanFuncs.GetMirilioProjectTasks(tpPrj, Shared.ST.Mirilio_ProjectID);
+            List<Task_pc> MirilioTasks = TeamplanFuncs.GetAstaProjectTasks(tpPrj, Shared.ST.Mirilio_ProjectID);
 
             LogInternal("Comparing projects", DateTime.Now.ToLongTimeString(), MessageType.eInformation);
             List<Task_pc> TasksToAdd = MatchTasks(AllExistingPCTasks, MirilioTasks);
@@ -599,7 +599,7 @@ namespace APPToProcore
                 DateTime.Now.ToLongTimeString(), MessageType.eChange);
 
             List<Task_pc> AddedTasks = await Rest.AddTasksByGroup(TasksToAdd);
-            // Added tasks join AllExistingPCTasks so that FindMissingfromMirilioInProcore sees
+            // Added tasks join AllExistingPCTasks so that FindMissingfromAstaInProcore sees
             // the full remote set, including tasks created moments ago.
             AllExistingPCTasks.AddRange(AddedTasks);
 
@@ -608,9 +608,9 @@ namespace APPToProcore
             // Deletion candidates are ids present in the baseline but absent from the live
             // schedule; tasks only ever on the remote side and never in the baseline are not
             // removed.
-            List<int> MirilioBaselineTaskIDs = TeamplanFuncs.GetMirilioBaselineTasks(bslnPrj, Shared.ST.Mirilio_ProjectID);
+            List<int> MirilioBaselineTaskIDs = TeamplanFuncs.GetAstaBaselineTasks(bslnPrj, Shared.ST.Mirilio_ProjectID);
             List<int> notInLive = TeamplanFuncs.FindBaselineIDsMissingFromLive(MirilioBaselineTaskIDs, MirilioTasks);
-            List<Task_pc> ToBeRemoved = TeamplanFuncs.FindMissingfromMirilioInProcore(notInLive, AllExistingPCTasks);
+            List<Task_pc> ToBeRemoved = TeamplanFuncs.FindMissingfromAstaInProcore(notInLive, AllExistingPCTasks);
             LogInternal(string.Format("Deleting {0} activities", ToBeRemoved.Count), "", MessageType.eChange);
 
             await Rest.DeleteTasks(ToBeRemoved);

@@ -10,9 +10,6 @@ using System.Xml.Serialization;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
-using static APPToProcore.MainCode;
-using static APPToProcore.DataStructures;
-using static APPToProcore.PublicFuncts;
 using Form = System.Windows.Forms.Form;
 using HorizontalAlignment = System.Windows.Forms.HorizontalAlignment;
 
@@ -77,7 +74,7 @@ namespace APPToProcore
             }
             catch (Exception ex)
             {
-                LogInternal("Error in procedure GetMirilioProjectResources", ex.Message, DataStructures.MessageType.eError);
+                LogInternal("Error in procedure GetMirilioProjectResources", ex.Message, MessageType.eError);
             }
             return rtn;
         }

@@ -87,6 +87,18 @@ namespace APPToProcore.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://login.procore.com/")]
+        public string LoginURL {
+            get {
+                return ((string)(this["LoginURL"]));
+            }
+            set {
+                this["LoginURL"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("False")]
         public bool AllowSubProjectSelection {
             get {
