@@ -26,6 +26,9 @@ namespace APPToProcore
 
             //This defines the toolbar short into the "add-ins" of the app pasing in details from this call (ribbon 1.0 or 2.0 depending on the parameters needed)
             AddToolbarShortCuts(tBH);
+
+            // adds the add-in's entries to the host's help panel
+            AddHelpEntries(tBH);
         }
 
         private void AddToolbarShortCuts(ToolbarHelper tBH)
