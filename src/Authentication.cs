@@ -264,6 +264,7 @@ namespace APPToProcore
             // The code is appended without escaping. It arrives already decoded from the query
             // string.
             m_sb.Append("&code=" + code);
+            m_sb.Append("&code_verifier=" + code_verifier);
             m_sb.Append("&redirect_uri=" + Uri.EscapeDataString(redirectURI));
 
             return m_sb.ToString();
