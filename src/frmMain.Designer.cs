@@ -183,8 +183,9 @@ namespace APPToProcore
             this.cbo_SubProject.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cbo_SubProject.FormattingEnabled = true;
             this.cbo_SubProject.Name = "cbo_SubProject";
+            this.cbo_SubProject.DrawMode = System.Windows.Forms.DrawMode.OwnerDrawFixed;
             this.cbo_SubProject.DrawItem += new System.Windows.Forms.DrawItemEventHandler(this.cbo_SubProject_DrawItem);
-            this.cbo_SubProject.Click += new System.EventHandler(this.cbo_SubProject_SelectedIndexChanged);
+            this.cbo_SubProject.SelectedIndexChanged += new System.EventHandler(this.cbo_SubProject_SelectedIndexChanged);
             // 
             // btn_settings
             // 

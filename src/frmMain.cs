@@ -111,14 +111,15 @@ namespace APPToProcore
             SetSelectorVisability();
             if (!TeamplanFuncs.PreChecks(tpPrj)) btn_OK.Enabled = false;
 
-            // Events are suppressed while the combos are filled so their change handlers do not
-            // overwrite the ids restored by ResolveProjectsList. GetProjectsAndCompanies is not
-            // awaited, so the flag is cleared at its first await, and any combo filled after that
-            // fires its handlers normally.
+            // Events are suppressed while ResolveProjectsList fills the combos so their change
+            // handlers do not overwrite the ids it restores. The flag is cleared before
+            // GetProjectsAndCompanies, which is not awaited and fills the combos only after its
+            // requests answer, so those combos fire their handlers normally even when an answer
+            // is already complete at the first await.
             m_suppressEvents = true;
             ResolveProjectsList();
-            GetProjectsAndCompanies();
             m_suppressEvents = false;
+            GetProjectsAndCompanies();
         }
 
 
@@ -818,7 +819,19 @@ namespace APPToProcore
 
         private void cbo_SubProject_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (m_suppressEvents) return;
+            var SelItem = cbo_SubProject.SelectedItem as ExportIdentity;
+            if (SelItem == null) return;
 
+            Shared.ST.Mirilio_ProjectID = SelItem.ProjectChartID;
+            // a chart exported before goes back to the project it was exported to
+            if (SelItem.ProcoreProjectID > 0)
+            {
+                Shared.ST.PC_ProjectID = SelItem.ProcoreProjectID;
+                Shared.ST.PC_CompanyID = SelItem.ProcoreCompanyid;
+                Shared.ST.PC_ProjectNumber = SelItem.ProcoreProjectNumber;
+            }
+            UpdateCompanyToMatchSelection(SelItem);
         }
 
         private void UpdateCompanyToMatchSelection(ExportIdentity SelItem)
