@@ -72,7 +72,11 @@ namespace ProcoreServer
                 {
                     lock (Lock) Handle(c);
                 }
-                catch (Exception e) { Reply(c, 500, new JObject { ["errors"] = e.Message }); }
+                catch (Exception e)
+                {
+                    // the client may be gone, or the server stopping
+                    try { Reply(c, 500, new JObject { ["errors"] = e.Message }); } catch (Exception) { }
+                }
             }
         }
 
