@@ -45,6 +45,7 @@ namespace APPToProcore.Tests
         [Fact]
         public void PreChecksCreateTheUserFieldsOnceAndKeepTheSelection()
         {
+            Shared.LG.SetupLogging(new Logging.LogSettings());
             var prj = new Project { Name = "Checks" };
             prj.Tasks.Add(new ExpandedTask { ID = 37, Name = "Checks", IsProject = true });
             prj.Tasks.Add(new ExpandedTask { ID = 38, Name = "Task", Parent = 37 });

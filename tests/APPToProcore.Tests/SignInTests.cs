@@ -18,7 +18,7 @@ namespace APPToProcore.Tests
         [Fact]
         public void ExpiredTokenIsRenewedFifteenMinutesEarlyAndSaved()
         {
-            using (var stand = new Stand())
+            Stand.OnUi(stand =>
             {
                 string oldToken = (string)stand.SignIn()["access_token"];
                 Assert.True(Stand.Run(Rest.RefreshToken));
@@ -28,13 +28,13 @@ namespace APPToProcore.Tests
 
                 Rest.Token = ST.LastToken;
                 Assert.Equal(2, Stand.Run(Rest.ListCompanies).Count);
-            }
+            });
         }
 
         [Fact]
         public void RefusedRefreshWipesTheStoredTokens()
         {
-            using (var stand = new Stand())
+            Stand.OnUi(stand =>
             {
                 stand.SignIn();
                 ST.RefreshToken = "not-issued";
@@ -43,13 +43,13 @@ namespace APPToProcore.Tests
                 Assert.Equal("", ST.RefreshToken);
                 Assert.Equal(DateTime.MinValue, ST.TokenExpieryDateTime);
                 Assert.Contains("Failed to refresh access", stand.LogText);
-            }
+            });
         }
 
         [Fact]
         public void CodeExchangeStoresTheTokensItGets()
         {
-            using (var stand = new Stand())
+            Stand.OnUi(stand =>
             {
                 string verifier = "a-verifier-of-forty-three-characters-000000";
                 string challenge = Convert.ToBase64String(SHA256.Create().ComputeHash(Encoding.ASCII.GetBytes(verifier))).Replace('+', '-').Replace('/', '_').TrimEnd('=');
@@ -68,13 +68,13 @@ namespace APPToProcore.Tests
                 Assert.Equal(ST.LastToken, Rest.Token);
                 Assert.Equal(ST.RefreshToken, Settings.Default.RefreshToken);
                 Assert.Equal(2, Stand.Run(Rest.ListCompanies).Count);
-            }
+            });
         }
 
         [Fact]
         public void SettingsDialogWritesTheSettingsAndLogOutRevokes()
         {
-            using (var stand = new Stand())
+            Stand.OnUi(stand =>
             {
                 stand.SignIn();
                 var dlg = Stand.Show(new SettingsDialog());
@@ -94,19 +94,19 @@ namespace APPToProcore.Tests
                 ST.RefreshToken = refresh;
                 Stand.Run(Rest.RefreshToken);
                 Assert.Equal("", ST.LastToken);
-            }
+            });
         }
 
         [Fact]
         public void TasksOfAProjectWithoutTheScheduleToolAnswerAnError()
         {
-            using (var stand = new Stand())
+            Stand.OnUi(stand =>
             {
                 stand.SignIn();
                 Stand.Run(Rest.ListCompanies);
                 Assert.Empty(Stand.Run(() => Rest.ListTasks(9102)));
                 Assert.Contains("Error listing tasks", stand.LogText);
-            }
+            });
         }
     }
 }

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
@@ -20,7 +22,7 @@ namespace APPToProcore.Tests
         public readonly string Url;
         public readonly ListView Log = new ListView { View = View.Details };
 
-        public Stand(string seed = null)
+        private Stand(string seed)
         {
             var l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
@@ -72,6 +74,38 @@ namespace APPToProcore.Tests
 
         public void Dispose() { Server.Stop(); }
 
+        private static readonly BlockingCollection<Action> UiWork = new BlockingCollection<Action>();
+        private static readonly Thread UiThread = StartUiThread();
+
+        private static Thread StartUiThread()
+        {
+            var t = new Thread(() => { foreach (Action a in UiWork.GetConsumingEnumerable()) a(); }) { IsBackground = true };
+            t.SetApartmentState(ApartmentState.STA);
+            t.Start();
+            return t;
+        }
+
+        /// <summary>
+        /// Runs a test with a stand-in service on the one thread that every window of the test run
+        /// lives on, as the host's windows live on its UI thread (Mono posts every window's
+        /// continuations to the first thread that made a WinForms synchronization context).
+        /// </summary>
+        public static void OnUi(Action<Stand> test, string seed = null)
+        {
+            Exception failure = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                UiWork.Add(() =>
+                {
+                    try { using (var stand = new Stand(seed)) test(stand); }
+                    catch (Exception e) { failure = e; }
+                    finally { done.Set(); }
+                });
+                done.Wait();
+            }
+            if (failure != null) ExceptionDispatchInfo.Capture(failure).Throw();
+        }
+
         /// <summary>Pumps the window messages until the condition holds.</summary>
         public static void WaitFor(Func<bool> condition, int seconds = 20)
         {
@@ -99,6 +133,15 @@ namespace APPToProcore.Tests
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             form.Show();
             return form;
+        }
+
+        /// <summary>Opens the main window and waits until it has listed the projects.</summary>
+        public static frmMain Open(Teamplan.Application app)
+        {
+            var frm = Show(new frmMain(app));
+            try { WaitFor(() => Field<ComboBox>(frm, "cbo_Projects").Items.Count > 0); }
+            catch (TimeoutException) { throw new TimeoutException("Projects not listed; the log: " + Text(frm.lsv_log)); }
+            return frm;
         }
 
         public static T Field<T>(object o, string name)

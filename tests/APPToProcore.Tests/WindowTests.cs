@@ -30,20 +30,12 @@ namespace APPToProcore.Tests
             addin.Execute("");
         }
 
-        /// <summary>Opens the main window and waits until it has listed the projects.</summary>
-        static frmMain Open(Application app)
-        {
-            var frm = Stand.Show(new frmMain(app));
-            Stand.WaitFor(() => Listed(frm));
-            return frm;
-        }
-
         static bool Listed(frmMain f) { return Stand.Field<ComboBox>(f, "cbo_Projects").Items.Count > 0; }
 
         [Fact]
         public void ExecuteShowsTheWindowOnTheActiveProjectAndSavesItsSizeOnClosing()
         {
-            using (var stand = new Stand())
+            Stand.OnUi(stand =>
             {
                 stand.SignIn();
                 ST.SaveSettings();
@@ -57,19 +49,19 @@ namespace APPToProcore.Tests
                 Assert.StartsWith("Powerproject Integration with Procore     v", title);
                 Assert.Contains("Selected project | Office fit-out", log);
                 Assert.Equal(new Size(640, 480), Settings.Default.FrmMainSize);
-            }
+            });
         }
 
         [Fact]
         public void WithoutAnOpenProjectTheWindowAsksForOneAndOkStaysOff()
         {
-            using (var stand = new Stand())
+            Stand.OnUi(stand =>
             {
                 var frm = Stand.Show(new frmMain(new Application()));
                 Assert.Contains("Please Open a project before running this addon", Stand.Text(frm.lsv_log));
                 Assert.False(Stand.Field<Button>(frm, "btn_OK").Enabled);
                 frm.Close();
-            }
+            });
         }
 
         [Fact]
@@ -78,10 +70,10 @@ namespace APPToProcore.Tests
             string seed = "{\"companies\":[{\"id\":7001,\"name\":\"Only Builders\",\"is_active\":true}],\"projects\":[" +
                 "{\"id\":7101,\"company_id\":7001,\"name\":\"A\",\"display_name\":\"A-1 Alpha\",\"project_number\":\"A-1\"}," +
                 "{\"id\":7102,\"company_id\":7001,\"name\":\"B\",\"display_name\":\"B-2 Beta\",\"project_number\":\"B-2\"}]}";
-            using (var stand = new Stand(seed))
+            Stand.OnUi(stand =>
             {
                 stand.SignIn();
-                var frm = Open(new Application { ActiveProject = Stand.Sample() });
+                var frm = Stand.Open(new Application { ActiveProject = Stand.Sample() });
                 var projects = Stand.Field<ComboBox>(frm, "cbo_Projects");
 
                 Assert.Equal(7001, ST.PC_CompanyID);
@@ -90,16 +82,16 @@ namespace APPToProcore.Tests
                 Assert.Equal(7101, ST.PC_ProjectID);
                 Assert.True(Stand.Field<Button>(frm, "btn_OK").Enabled);
                 frm.Close();
-            }
+            }, seed);
         }
 
         [Fact]
         public void TheLogIsCopiedWithCtrlCAndFromItsMenu()
         {
-            using (var stand = new Stand())
+            Stand.OnUi(stand =>
             {
                 stand.SignIn();
-                var frm = Open(new Application { ActiveProject = Stand.Sample() });
+                var frm = Stand.Open(new Application { ActiveProject = Stand.Sample() });
                 var keyDown = typeof(frmMain).GetMethod("lsv_log_KeyDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
                 keyDown.Invoke(frm, new object[] { frm.lsv_log, new KeyEventArgs(Keys.C | Keys.Control) });
                 Assert.Contains("Information\t Selected project\t Office fit-out\t", Clipboard.GetText());
@@ -108,7 +100,7 @@ namespace APPToProcore.Tests
                 Stand.Field<ToolStripMenuItem>(frm, "copyToolStripMenuItem").PerformClick();
                 Assert.Contains("Change\t Added string UDF\t ProcoreProjectID\t", Clipboard.GetText());
                 frm.Close();
-            }
+            });
         }
     }
 }
