@@ -105,15 +105,15 @@ namespace Teamplan
                 case "allocations":
                     int[] allocs = Allocations.Where(a => a.Task == T.ID).Select(a => a.Id).ToArray();
                     return allocs.Length == 0 ? null : allocs;
-                case "taskorderstring": return string.Join(".", Lineage(T).Select(t => (100000000 + 1000 * (Tasks.Where(s => s.Parent == t.Parent).ToList().IndexOf(t) + 1)).ToString()));
+                case "taskorderstring": return string.Join(".", Above(T).Concat(new[] { T }).Select(t => (100000000 + 1000 * (Tasks.Where(s => s.Parent == t.Parent).ToList().IndexOf(t) + 1)).ToString()));
                 case "duration": return new RelativeTime(T.DurationHours);
-                case "hierarchylevel": return Lineage(T).Count - 1;
-                case "pathname": return string.Concat(Lineage(T).Take(Lineage(T).Count - 1).Select(t => "\\" + t.Name));
+                case "hierarchylevel": return Above(T).Count;
+                case "pathname": return string.Concat(Above(T).Select(t => "\\" + t.Name));
                 case "overallpercentcomplete": return T.PercentComplete;
                 case "wbsname": return T.Wbs;
                 case "notes": return T.Notes;
                 case "isproject": return T.IsProject;
-                case "parents": return Lineage(T).Take(Lineage(T).Count - 1).Select(t => t.ID).ToList();
+                case "parents": return Above(T).Select(t => t.ID).ToList();
                 default: throw new ArgumentException("Unknown TQL column " + col);
             }
         }
@@ -121,11 +121,11 @@ namespace Teamplan
         /// <summary>Elapsed days as working time.</summary>
         private RelativeTime Days(TimeSpan span) { return new RelativeTime(span.TotalDays * HoursPerDay); }
 
-        /// <summary>The task and the tasks above it, the topmost first.</summary>
-        private List<ExpandedTask> Lineage(ExpandedTask T)
+        /// <summary>The tasks above the task, the topmost first.</summary>
+        private List<ExpandedTask> Above(ExpandedTask T)
         {
             var L = new List<ExpandedTask>();
-            for (ExpandedTask t = T; t != null; t = Task(t.Parent)) L.Insert(0, t);
+            for (ExpandedTask t = Task(T.Parent); t != null; t = Task(t.Parent)) L.Insert(0, t);
             return L;
         }
 
