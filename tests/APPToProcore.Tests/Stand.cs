@@ -139,10 +139,12 @@ namespace APPToProcore.Tests
         public static frmMain Open(Teamplan.Application app)
         {
             var frm = Show(new frmMain(app));
-            try { WaitFor(() => Field<ComboBox>(frm, "cbo_Projects").Items.Count > 0); }
+            try { WaitFor(() => Listed(frm)); }
             catch (TimeoutException) { throw new TimeoutException("Projects not listed; the log: " + Text(frm.lsv_log)); }
             return frm;
         }
+
+        public static bool Listed(frmMain f) { return Field<ComboBox>(f, "cbo_Projects").Items.Count > 0; }
 
         public static T Field<T>(object o, string name)
         {

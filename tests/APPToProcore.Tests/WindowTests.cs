@@ -30,8 +30,6 @@ namespace APPToProcore.Tests
             addin.Execute("");
         }
 
-        static bool Listed(frmMain f) { return Stand.Field<ComboBox>(f, "cbo_Projects").Items.Count > 0; }
-
         [Fact]
         public void ExecuteShowsTheWindowOnTheActiveProjectAndSavesItsSizeOnClosing()
         {
@@ -40,7 +38,7 @@ namespace APPToProcore.Tests
                 stand.SignIn();
                 ST.SaveSettings();
                 string title = null, log = null;
-                Execute(new Application { ActiveProject = Stand.Sample() }, Listed, f =>
+                Execute(new Application { ActiveProject = Stand.Sample() }, Stand.Listed, f =>
                 {
                     title = f.Text;
                     log = Stand.Text(f.lsv_log);
