@@ -136,12 +136,12 @@ namespace APPToProcore
             LogInternal("Authorization code received", "", MessageType.eDebug);
 
             // Starts the code exchange at the Token Endpoint.
-            await performCodeExchange(code, code_verifier, redirectURI, TokenEndPoint);
+            if (!await performCodeExchange(code, code_verifier, redirectURI, TokenEndPoint)) return false;
 
             return true; //if okay
         }
 
-        async Task performCodeExchange(string code, string code_verifier, string redirectURI, string tokenRequestURI)
+        async Task<bool> performCodeExchange(string code, string code_verifier, string redirectURI, string tokenRequestURI)
         {
 
             LogInternal("Exchanging code for tokens...", "", MessageType.eDebug);
@@ -154,7 +154,7 @@ namespace APPToProcore
 
             // Null means the request could not be sent and has already been logged, so no token or
             // setting is changed.
-            if (tokenRequest == null) return;
+            if (tokenRequest == null) return false;
 
             // gets the response
             try
@@ -191,14 +191,14 @@ namespace APPToProcore
 
                     // save the settings..
                     ST.SaveSettings();
+                    return true;
                 }
 
             }
             // was building a webResponse get the web errors rather than just crashing!
             catch (WebException ex)
             {
-                // Only HTTP status failures have their body logged. Other web failures end here
-                // with nothing logged.
+                // HTTP status failures have their body logged; other web failures their message.
                 if (ex.Status == WebExceptionStatus.ProtocolError)
                 {
                     var response = ex.Response as HttpWebResponse;
@@ -212,8 +212,10 @@ namespace APPToProcore
                         }
                     }
                 }
+                else
+                    LogInternal("Error in procedure performCodeExchange", ex.Message, MessageType.eError);
             }
-
+            return false;
         }
 
         // sends the code to the authorisation server and gets back the token endpoint info
@@ -307,7 +309,7 @@ namespace APPToProcore
         {
             // Sends an HTTP response to the browser.
             var response = context.Response;
-            string responseString = string.Format("<html><head><meta http-equiv='refresh' content='10;url='https://www.procore.com'></head><body>Login complete. Please close this window and return to the Powerproject addon.</body></html>");
+            string responseString = string.Format("<html><head><meta http-equiv='refresh' content='10;url=https://www.procore.com'></head><body>Login complete. Please close this window and return to the Powerproject addon.</body></html>");
             var buffer = Encoding.UTF8.GetBytes(responseString);
             response.ContentLength64 = buffer.Length;
             var responseOutput = response.OutputStream;

@@ -61,8 +61,14 @@ namespace APPToProcore.Tests
                     code = HttpUtility.ParseQueryString(new Uri(answer.Headers["Location"]).Query)["code"];
 
                 MethodInfo exchange = typeof(Authentication).GetMethod("performCodeExchange", BindingFlags.NonPublic | BindingFlags.Instance);
-                var done = (Task)exchange.Invoke(new Authentication(), new object[] { code, verifier, redirect, Authentication.TokenEndPoint });
+                var refused = (Task<bool>)exchange.Invoke(new Authentication(), new object[] { "not-issued", verifier, redirect, Authentication.TokenEndPoint });
+                Stand.WaitFor(() => refused.IsCompleted);
+                Assert.False(refused.Result);
+                Assert.Equal("", ST.LastToken);
+
+                var done = (Task<bool>)exchange.Invoke(new Authentication(), new object[] { code, verifier, redirect, Authentication.TokenEndPoint });
                 Stand.WaitFor(() => done.IsCompleted);
+                Assert.True(done.Result);
 
                 Assert.NotEqual("", ST.LastToken);
                 Assert.Equal(ST.LastToken, Rest.Token);
