@@ -83,6 +83,7 @@ namespace APPToProcore
             // ShowDialog blocks until the form closes, so the settings are saved only after
             // everything the form changed.
             frm.ShowDialog();
+            frm.Dispose();
             // save the settings
             Shared.ST.SaveSettings();
         }

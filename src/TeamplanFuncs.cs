@@ -201,9 +201,9 @@ namespace APPToProcore
             }
             catch (Exception ex)
             {
-                // An exception while adding a field is logged, but the method still returns true,
-                // so the caller counts the field as created.
+                // An exception while adding a field is logged, and the field counts as not created.
                 LogInternal("Error in procedure CreateUDF", ex.Message, MessageType.eError);
+                return false;
             }
 
             return true;

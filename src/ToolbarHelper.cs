@@ -220,28 +220,27 @@ namespace APPToProcore
                     }
 
                     // Help, Filename, Url and MailTo are compared only when the incoming value is
-                    // non-empty. Those four attributes must also already exist on the node, or the
-                    // comparison throws.
-                    if (helpItem.Help != string.Empty) if (Node.Attributes["Help"].Value != helpItem.Help)
+                    // non-empty. A missing attribute reads as empty, so it is added.
+                    if (helpItem.Help != string.Empty) if (Node.GetAttribute("Help") != helpItem.Help)
                     {
                         Node.SetAttribute("Help", helpItem.Help);
                         SaveNeeded = true;
                     }
 
-                    if (helpItem.Filename != string.Empty) if (Node.Attributes["Filename"].Value != helpItem.Filename)
+                    if (helpItem.Filename != string.Empty) if (Node.GetAttribute("Filename") != helpItem.Filename)
                     {
                         Node.SetAttribute("Filename", helpItem.Filename);
                         SaveNeeded = true;
                     }
 
                     //Caps Url refers to a powerproject Node attribute !!
-                    if (helpItem.URL != string.Empty) if (Node.Attributes["Url"].Value != helpItem.URL)
+                    if (helpItem.URL != string.Empty) if (Node.GetAttribute("Url") != helpItem.URL)
                     {
                         Node.SetAttribute("Url", helpItem.URL);
                         SaveNeeded = true;
                     }
 
-                    if (helpItem.MailTo != string.Empty) if (Node.Attributes["MailTo"].Value != helpItem.MailTo)
+                    if (helpItem.MailTo != string.Empty) if (Node.GetAttribute("MailTo") != helpItem.MailTo)
                     {
                         Node.SetAttribute("MailTo", helpItem.MailTo);
                         SaveNeeded = true;
@@ -356,10 +355,9 @@ namespace APPToProcore
                 // If the install path lookup fails it returns "", and the default then becomes the
                 // relative name "ribbon_help.xml".
                 XMLHelpPath = GetPowerprojectApplicationPath() + "ribbon_help.xml";
-                // Opening the key writable under LocalMachine usually needs elevation. Without it
-                // the call throws, and the outer catch returns the default path.
-                RegistryKey Reg = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Asta\PowerProject TeamPlan\1.0\Misc\", true);
-                //open the key in write mode
+                // The key is opened for reading, which needs no elevation; it is reopened writable
+                // only to set the redirect.
+                RegistryKey Reg = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Asta\PowerProject TeamPlan\1.0\Misc\");
                 if (!RegEntryExists(Reg, "DynHelpRibbon"))
                 {
                     //either permission failure or not found - start with the default
@@ -381,16 +379,22 @@ namespace APPToProcore
                             //If not already there Create file
                             if (!File.Exists(AstaSharedPath + "\\ribbon_help.xml")) File.Copy(XMLHelpPath, AstaSharedPath + "\\ribbon_help.xml");
                             // Create a new value using the current value as the default.
+                            Reg?.Close();
+                            Reg = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Asta\PowerProject TeamPlan\1.0\Misc\", true);
                             Reg.SetValue("DynHelpRibbon", AstaSharedPath + "\\ribbon_help.xml", RegistryValueKind.String);
                         }
                         catch (Exception Err)
                         { //Cant write to all User Or File so Asta settings read onlyORsomething bad
                             ShowMessage("Unable to set alternate location for ribbon_Help.xml", Err.Message, MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                            Reg?.Close();
                             return XMLHelpPath; //default
                         }
                     }
                     else
+                    {
+                        Reg?.Close();
                         return XMLHelpPath; //default
+                    }
                 }
                 // Reaching this line with Reg null throws, and the outer catch returns the
                 // default.

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml;
 using APPToProcore;
 using Teamplan;
@@ -40,6 +41,13 @@ namespace APPToProcore.Tests
             XmlNodeList items = help.SelectNodes("/taskpanel/group[@Caption='AddIns']/HelpItem");
             Assert.Equal(1, items.Count);
             Assert.Equal("Local file test", items[0].Attributes["Caption"].Value);
+
+            // An entry written before without a file name gets the file name.
+            items[0].Attributes.RemoveNamedItem("Filename");
+            var item = new ToolbarHelper.XMLHelpItem { Caption = "Local file test", Filename = "TestHelp.pdf" };
+            MethodInfo update = typeof(ToolbarHelper).GetMethod("AssertHelpPanelItem", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True((bool)update.Invoke(new ToolbarHelper(), new object[] { items[0].ParentNode, item, help }));
+            Assert.Equal("TestHelp.pdf", ((XmlElement)items[0]).GetAttribute("Filename"));
         }
 
         [Fact]
