@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -538,14 +539,13 @@ namespace APPToProcore
         }
         private static void PopulateTaskBodyJSON(Task_pc Tsk, long ProjectID)
         {
-            // Only name, outline path and notes are escaped; source uid, activity id and WBS are
-            // inserted as they are.
+            // Text values are escaped, and numbers are written in the invariant culture.
             m_Sb.Append("\"name\": \"" + EscapeJSON(Tsk.name) + "\",");
             m_Sb.Append("\"start\": \"" + FormatDateTime(Tsk.Start_Date) + "\",");
             m_Sb.Append("\"finish\": \"" + FormatDateTime(Tsk.Finish_Date) + "\",");
             m_Sb.Append("\"actual_start\": \"" + FormatDateTime(Tsk.Actual_Start) + "\",");
             m_Sb.Append("\"actual_finish\": \"" + FormatDateTime(Tsk.Actual_Finish) + "\",");
-            m_Sb.Append($"\"percentage\": {Tsk.Percentage},");
+            m_Sb.Append("\"percentage\": " + Tsk.Percentage.ToString(CultureInfo.InvariantCulture) + ",");
             m_Sb.Append("\"critical_path\": " + FormatBool(Tsk.Critical_path) + ",");
             m_Sb.Append("\"milestone\": " + FormatBool(Tsk.Milestone) + ",");
             m_Sb.Append($"\"row_number\": {Tsk.row_number_pc},");
@@ -553,17 +553,17 @@ namespace APPToProcore
             // The parent id is written unquoted when mapped and as an empty string when there is
             // no parent.
             m_Sb.Append("\"parent_id\": " + FormatParentID(Tsk.Parent_id) + ",");
-            m_Sb.Append("\"source_uid\": \"" + Tsk.Source_uid + "\",");
+            m_Sb.Append("\"source_uid\": \"" + EscapeJSON(Tsk.Source_uid) + "\",");
             m_Sb.Append("\"full_outline_path\": \"" + EscapeJSON(Tsk.full_outline_path) + "\",");
-            m_Sb.Append("\"activity_id\": \"" + Tsk.activity_id_pc + "\",");
-            m_Sb.Append("\"wbs\": \"" + Tsk.WBS + "\",");
-            m_Sb.Append($"\"schedule_duration\": {Tsk.Schedule_Duration},");
+            m_Sb.Append("\"activity_id\": \"" + EscapeJSON(Tsk.activity_id_pc) + "\",");
+            m_Sb.Append("\"wbs\": \"" + EscapeJSON(Tsk.WBS) + "\",");
+            m_Sb.Append("\"schedule_duration\": " + Tsk.Schedule_Duration.ToString(CultureInfo.InvariantCulture) + ",");
             m_Sb.Append("\"resource_ids\": [" + MirilioArrayToPCString(Tsk.Resource_ids) + "],");
             m_Sb.Append("\"notes\": \"" + EscapeJSON(Tsk.Notes) + "\",");
             m_Sb.Append("\"baseline_start\": \"" + FormatDateTime(Tsk.Baseline_Start) + "\",");
             m_Sb.Append("\"baseline_finish\": \"" + FormatDateTime(Tsk.Baseline_Finish) + "\",");
-            m_Sb.Append($"\"start_variance\": {Tsk.Start_variance},");
-            m_Sb.Append($"\"finish_variance\": {Tsk.Finish_variance}");
+            m_Sb.Append("\"start_variance\": " + Tsk.Start_variance.ToString(CultureInfo.InvariantCulture) + ",");
+            m_Sb.Append("\"finish_variance\": " + Tsk.Finish_variance.ToString(CultureInfo.InvariantCulture));
         }
         private static string EscapeJSON(string Val)
         {
@@ -617,16 +617,14 @@ namespace APPToProcore
             sb2.Clear();
 
             int Cnt = Arry.Length;
-            int LastIndex = Cnt - 1;
             for (int i = 0; i < Cnt; i++)
             {
                 string PCid = TeamplanFuncs.GetProcoreId(Arry[i].ToString());
-                // Ids with no mapping are left out; if the last id is skipped, the comma written
-                // after the previous one is left in place.
+                // Ids with no mapping are left out; a comma goes only between ids written.
                 if (PCid != string.Empty)
                 {
+                    if (sb2.Length > 0) sb2.Append(",");
                     sb2.Append(PCid);
-                    if (i < LastIndex) sb2.Append(",");
 
                 }
             }

@@ -175,9 +175,8 @@ namespace APPToProcore
             if (DateDiff(AstaTask.Start_Date, PCTask.Start_Date))
                 return true;
 
-            // Percentages are truncated to int before comparing, so fractional progress
-            // differences are ignored.
-            if (System.Math.Abs((int)AstaTask.Percentage - (int)PCTask.Percentage) > 0)
+            // Percentages are fractions, e.g. 0.5 for 50%, so any difference counts.
+            if (System.Math.Abs(AstaTask.Percentage - PCTask.Percentage) > 0)
                 return true;
 
             // 0.175 of a day is about 2 hours at 8 hours per day; smaller duration drift is not

@@ -25,6 +25,8 @@ namespace APPToProcore
 
         private bool m_suppressEvents = false;
 
+        private bool m_preChecksPassed = false;
+
         public frmMain(Teamplan.Application App)
         {
             InitializeComponent();
@@ -109,7 +111,8 @@ namespace APPToProcore
             }
 
             SetSelectorVisability();
-            if (!TeamplanFuncs.PreChecks(tpPrj)) btn_OK.Enabled = false;
+            m_preChecksPassed = TeamplanFuncs.PreChecks(tpPrj);
+            if (!m_preChecksPassed) btn_OK.Enabled = false;
 
             // Events are suppressed while ResolveProjectsList fills the combos so their change
             // handlers do not overwrite the ids it restores. The flag is cleared before
@@ -207,6 +210,7 @@ namespace APPToProcore
         public bool IsOnScreen(Control cntrl, double MinPercentOnScreen, out int ScreenNumber)
         {
             double totalOverlappedArea = 0;
+            double largestOverlappedArea = 0;
 
             ScreenNumber = Screen.AllScreens.GetLowerBound(0);  // default to first screen
             Rectangle FormBounds = new Rectangle(cntrl.Location, cntrl.Size);
@@ -220,8 +224,11 @@ namespace APPToProcore
                 // width or height means this screen is skipped.
                 if (ScreenIntersection.Width == 0 || ScreenIntersection.Height == 0) continue; // no overlap on this screen
 
-                if (totalOverlappedArea < ScreenIntersection.Width * ScreenIntersection.Height)
+                if (largestOverlappedArea < ScreenIntersection.Width * ScreenIntersection.Height)
+                {
                     ScreenNumber = scnnum;  // largest overlap yet found
+                    largestOverlappedArea = ScreenIntersection.Width * ScreenIntersection.Height;
+                }
                 totalOverlappedArea += ScreenIntersection.Width * ScreenIntersection.Height;
             }
 
@@ -268,7 +275,8 @@ namespace APPToProcore
 
             if (Tabs.Length > 0) Tabs.Remove(Tabs.Length - 1, 1);
 
-            Clipboard.SetText(sb.ToString());
+            // SetText refuses an empty string, so an empty log copies nothing.
+            if (sb.Length > 0) Clipboard.SetText(sb.ToString());
         }
 
 
@@ -306,7 +314,7 @@ namespace APPToProcore
         /// records; with it, the chosen sub-project is checked directly and against every other
         /// recorded export.
         /// </summary>
-        private void btn_OK_Click(object sender, EventArgs e)
+        private async void btn_OK_Click(object sender, EventArgs e)
         {
             if (!Shared.ST.AllowSubProjectSelection)
             {
@@ -350,17 +358,17 @@ namespace APPToProcore
                     if (sel.ProjectChartID == exid.ProjectChartID) continue; // one can export many many times
                     if (exid.ProcoreProjectID < 1) continue; // only concerned about actual previous exports
 
-                    // TaskOrderString acts as a hierarchy path: a prefix match means one chart
-                    // lies inside the other. For example "1.2" starts with "1", so "1.2" sits
-                    // under "1". Either direction of nesting with an already-exported chart
-                    // abandons the export.
-                    if (exid.TaskOrderString.StartsWith(sel.TaskOrderString))
+                    // TaskOrderString acts as a hierarchy path: a prefix match of whole levels means
+                    // one chart lies inside the other. For example "1.2." starts with "1.", so
+                    // "1.2" sits under "1", while "12" does not. Either direction of nesting with
+                    // an already-exported chart abandons the export.
+                    if ((exid.TaskOrderString + ".").StartsWith(sel.TaskOrderString + "."))
                     {
                         LogInternal("Part of this project was previously exported as an independent sub project",
                                 "Export abandoned", MessageType.eError);
                         return;
                     }
-                    if (sel.TaskOrderString.StartsWith(exid.TaskOrderString))
+                    if ((sel.TaskOrderString + ".").StartsWith(exid.TaskOrderString + "."))
                     {
                         //user is trying to export subprject to separate project, this infringes on a bigger project
                         LogInternal("The selected sub project was previously exported as part of a larger project",
@@ -378,7 +386,13 @@ namespace APPToProcore
 
             TeamplanFuncs.StoreProcoreProjectDetailsAgainstSummary(tpPrj);
            
-            UpdateProject();
+            // A failure is logged and OK is enabled again, so the update can be retried.
+            try { await UpdateProject(); }
+            catch (Exception ex)
+            {
+                LogInternal("Error in procedure UpdateProject", ex.Message, MessageType.eError);
+                btn_OK.Enabled = true;
+            }
         }
 
 
@@ -681,7 +695,8 @@ namespace APPToProcore
 
             Shared.ST.PC_ProjectID = SelItem.ProjectId;
             Shared.ST.PC_ProjectNumber = SelItem.Project_Number;
-            btn_OK.Enabled = true;
+            // OK stays off when the project failed its pre-checks on load.
+            btn_OK.Enabled = m_preChecksPassed;
         }
 
 

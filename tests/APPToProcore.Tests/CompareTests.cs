@@ -29,6 +29,8 @@ namespace APPToProcore.Tests
 
             var remote = schedule.ConvertAll(t => { var c = new Task_pc(); Task_pc.CopyCommonProperties(t, c); return c; });
             Assert.False(TeamplanFuncs.CompareKeyValues(remote[0], schedule[0]));
+            schedule[0].Percentage = 0.5;
+            Assert.True(TeamplanFuncs.CompareKeyValues(remote[0], schedule[0]));
 
             remote[1].Start_Date = start.AddMinutes(10);
             Assert.False(TeamplanFuncs.CompareKeyValues(remote[1], schedule[1]));

@@ -54,7 +54,7 @@ namespace APPToProcore.Tests
         }
 
         [Fact]
-        public void ParentIdsAreSentMappedOrEmpty()
+        public void ParentAndResourceIdsAreSentThroughTheIdMap()
         {
             TeamplanFuncs.ClearProcoreIdToMap();
             TeamplanFuncs.AddProcoreIdToMap("37", "700037");
@@ -62,6 +62,7 @@ namespace APPToProcore.Tests
             Assert.Equal("\"\"", Call<string>(typeof(Rest), "FormatParentID", (long?)38));
             Assert.Equal("\"\"", Call<string>(typeof(Rest), "FormatParentID", (long?)0));
             Assert.Equal("\"\"", Call<string>(typeof(Rest), "FormatParentID", new object[] { null }));
+            Assert.Equal("700037", Call<string>(typeof(Rest), "MirilioArrayToPCString", new long[] { 37, 38 }));
         }
     }
 }

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Net;
+using System.Threading;
 using System.Windows.Forms;
 using Shared;
 using Teamplan;
@@ -35,7 +38,12 @@ namespace APPToProcore.Tests
                 stand.SignIn();
                 Project prj = Stand.Sample();
 
-                string log = Upload(prj);
+                // Progress is fractional in the sample, and this culture writes a decimal comma.
+                CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                string log;
+                try { log = Upload(prj); }
+                finally { Thread.CurrentThread.CurrentCulture = culture; }
                 Assert.Contains("Performing 8 additions and 0 updates", log);
                 Assert.Equal("9101", Project.Load(prj.FileName).Tasks.Single(t => t.ID == 37).UDFs["ProcoreProjectID"]);
                 var remote = Remote();
@@ -57,6 +65,20 @@ namespace APPToProcore.Tests
                 Assert.False(remote.ContainsKey("44"));
                 Assert.Equal(partitions.Finish, remote["43"].Finish_Date);
                 Assert.Equal(2, Stand.Run(() => Rest.ListResources(9101)).Count);
+                Assert.Equal(0.4, remote["42"].Percentage);
+
+                // A remote task without notes makes the comparison fail: the error is shown and OK
+                // can be pressed again.
+                using (var web = new WebClient())
+                {
+                    web.Headers["Authorization"] = "Bearer " + Rest.Token;
+                    web.UploadString(stand.Url + "rest/v1.0/tasks/sync", "PATCH", "{\"project_id\":9101,\"updates\":[{\"source_uid\":\"43\",\"notes\":null}]}");
+                }
+                var frm = Stand.Open(new Application { ActiveProject = prj });
+                Stand.Field<Button>(frm, "btn_OK").PerformClick();
+                Stand.WaitFor(() => Stand.Text(frm.lsv_log).Contains("Error in procedure UpdateProject"));
+                Assert.True(Stand.Field<Button>(frm, "btn_OK").Enabled);
+                frm.Close();
             });
         }
     }

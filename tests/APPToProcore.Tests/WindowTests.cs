@@ -55,7 +55,8 @@ namespace APPToProcore.Tests
         {
             Stand.OnUi(stand =>
             {
-                var frm = Stand.Show(new frmMain(new Application()));
+                stand.SignIn();
+                var frm = Stand.Open(new Application());
                 Assert.Contains("Please Open a project before running this addon", Stand.Text(frm.lsv_log));
                 Assert.False(Stand.Field<Button>(frm, "btn_OK").Enabled);
                 frm.Close();
