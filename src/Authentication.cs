@@ -135,10 +135,8 @@ namespace APPToProcore
             // Notifies the user.
             LogInternal("Authorization code received", "", MessageType.eDebug);
 
-            // Starts the code exchange at the Token Endpoint.
-            if (!await performCodeExchange(code, code_verifier, redirectURI, TokenEndPoint)) return false;
-
-            return true; //if okay
+            // Starts the code exchange at the Token Endpoint; true once the tokens are stored.
+            return await performCodeExchange(code, code_verifier, redirectURI, TokenEndPoint);
         }
 
         async Task<bool> performCodeExchange(string code, string code_verifier, string redirectURI, string tokenRequestURI)

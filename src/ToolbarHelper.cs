@@ -357,7 +357,8 @@ namespace APPToProcore
                 XMLHelpPath = GetPowerprojectApplicationPath() + "ribbon_help.xml";
                 // The key is opened for reading, which needs no elevation; it is reopened writable
                 // only to set the redirect.
-                RegistryKey Reg = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Asta\PowerProject TeamPlan\1.0\Misc\");
+                const string MiscKey = @"SOFTWARE\Asta\PowerProject TeamPlan\1.0\Misc\";
+                RegistryKey Reg = Registry.LocalMachine.OpenSubKey(MiscKey);
                 if (!RegEntryExists(Reg, "DynHelpRibbon"))
                 {
                     //either permission failure or not found - start with the default
@@ -380,7 +381,7 @@ namespace APPToProcore
                             if (!File.Exists(AstaSharedPath + "\\ribbon_help.xml")) File.Copy(XMLHelpPath, AstaSharedPath + "\\ribbon_help.xml");
                             // Create a new value using the current value as the default.
                             Reg?.Close();
-                            Reg = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Asta\PowerProject TeamPlan\1.0\Misc\", true);
+                            Reg = Registry.LocalMachine.OpenSubKey(MiscKey, true);
                             Reg.SetValue("DynHelpRibbon", AstaSharedPath + "\\ribbon_help.xml", RegistryValueKind.String);
                         }
                         catch (Exception Err)

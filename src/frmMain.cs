@@ -224,12 +224,13 @@ namespace APPToProcore
                 // width or height means this screen is skipped.
                 if (ScreenIntersection.Width == 0 || ScreenIntersection.Height == 0) continue; // no overlap on this screen
 
-                if (largestOverlappedArea < ScreenIntersection.Width * ScreenIntersection.Height)
+                double PieceArea = ScreenIntersection.Width * ScreenIntersection.Height;
+                if (largestOverlappedArea < PieceArea)
                 {
                     ScreenNumber = scnnum;  // largest overlap yet found
-                    largestOverlappedArea = ScreenIntersection.Width * ScreenIntersection.Height;
+                    largestOverlappedArea = PieceArea;
                 }
-                totalOverlappedArea += ScreenIntersection.Width * ScreenIntersection.Height;
+                totalOverlappedArea += PieceArea;
             }
 
             return totalOverlappedArea >= FormBounds.Width * FormBounds.Height * MinPercentOnScreen;
