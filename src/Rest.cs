@@ -213,9 +213,9 @@ namespace APPToProcore
             string Query = Shared.ST.URL + "/rest/v1.0/companies";
             try
             {
-                var x = new HttpRequestMessage(HttpMethod.Get, Query);
+                var RequestMsg = new HttpRequestMessage(HttpMethod.Get, Query);
 
-                var httpResponse = await client.SendAsync(x);
+                var httpResponse = await client.SendAsync(RequestMsg);
                 using (var reader = new StreamReader(httpResponse.Content.ReadAsStreamAsync().Result))
                 {
                     responseText = await reader.ReadToEndAsync();
@@ -236,9 +236,9 @@ namespace APPToProcore
             string Query = $"{Shared.ST.URL}rest/v1.0/projects?company_id={CompanyID}";
             try
             {
-                var x = new HttpRequestMessage(HttpMethod.Get, Query);
+                var RequestMsg = new HttpRequestMessage(HttpMethod.Get, Query);
 
-                var httpResponse = await client.SendAsync(x);
+                var httpResponse = await client.SendAsync(RequestMsg);
                 using (var reader = new StreamReader(httpResponse.Content.ReadAsStreamAsync().Result))
                 {
                     var responseText = await reader.ReadToEndAsync();
@@ -257,9 +257,9 @@ namespace APPToProcore
             string Query = $"{Shared.ST.URL}rest/v1.0/tasks?project_id={ProjectID}";
             try
             {
-                var x = new HttpRequestMessage(HttpMethod.Get, Query);
+                var RequestMsg = new HttpRequestMessage(HttpMethod.Get, Query);
 
-                var httpResponse = await client.SendAsync(x);
+                var httpResponse = await client.SendAsync(RequestMsg);
                 using (var reader = new StreamReader(httpResponse.Content.ReadAsStreamAsync().Result))
                 {
                     var responseText = await reader.ReadToEndAsync();
@@ -297,9 +297,9 @@ namespace APPToProcore
             string Query = $"{Shared.ST.URL}rest/v1.0/resources?project_id={ProjectID}";
             try
             {
-                var x = new HttpRequestMessage(HttpMethod.Get, Query);
+                var RequestMsg = new HttpRequestMessage(HttpMethod.Get, Query);
 
-                var httpResponse = await client.SendAsync(x);
+                var httpResponse = await client.SendAsync(RequestMsg);
                 using (var reader = new StreamReader(httpResponse.Content.ReadAsStreamAsync().Result))
                 {
                     var responseText = await reader.ReadToEndAsync();
@@ -481,20 +481,20 @@ namespace APPToProcore
         {
             List<List<Task_pc>> Result = new List<List<Task_pc>>();
 
-            int x = 900;
-            int y = 900;
+            int MaxGroupSize = 900;
+            int GroupCount = MaxGroupSize;
             List<Task_pc> CurrentList = null;
             foreach ( Task_pc i in Group)
             {
-                // y counts items in the current list; starting it at the limit forces a new list
-                // for the first item.
-                if (y == x)
+                // GroupCount counts items in the current list; starting it at the limit forces a new
+                // list for the first item.
+                if (GroupCount == MaxGroupSize)
                 {
                     CurrentList = new List<Task_pc>();
                     Result.Add(CurrentList);
-                    y = 0;
+                    GroupCount = 0;
                 }
-                y++;
+                GroupCount++;
                 CurrentList.Add(i);
             }
 

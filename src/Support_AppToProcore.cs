@@ -445,11 +445,11 @@ namespace APPToProcore
             msg     = CleanForSQL(msg);
             detail  = CleanForSQL(detail);
 
-            LogItem _LI_tmp_cs = new LogItem( msg, detail, MsgType);
+            LogItem LI = new LogItem( msg, detail, MsgType);
             // The stored list keeps every message, whatever the display filters say. The filters
             // act only on what reaches the ListView.
-            _Logs.Add(_LI_tmp_cs);
-            AppendToLogDisplay(_LI_tmp_cs);
+            _Logs.Add(LI);
+            AppendToLogDisplay(LI);
             StatusMsg(msg + " " + detail);
         }
         private string CleanForSQL(string txt)

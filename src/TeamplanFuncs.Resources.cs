@@ -29,10 +29,10 @@ namespace APPToProcore
             try
             {
                 string strQuery = "Select id,Name from Permanentresource";
-                var Haresult = Prj.ExecuteTQL(strQuery, ppTqlQueryOption.ppNoExpansion, ppExecLocale.ppExecuteOnServer);
+                var ResourceRows = Prj.ExecuteTQL(strQuery, ppTqlQueryOption.ppNoExpansion, ppExecLocale.ppExecuteOnServer);
                 int i = 0;
 
-                foreach (dynamic rw in (Haresult as dynamic))
+                foreach (dynamic rw in (ResourceRows as dynamic))
                 {
                     Resource_pc resource = new Resource_pc();
                     // Columns are read by position, so the order id, Name in the select text must
@@ -49,9 +49,9 @@ namespace APPToProcore
                 ResourceSkillLookup.Clear();
 
                 strQuery = "Select id,Player from PermResourceSkill";
-                var Haresult2 = Prj.ExecuteTQL(strQuery, ppTqlQueryOption.ppNoExpansion, ppExecLocale.ppExecuteOnServer);
+                var SkillRows = Prj.ExecuteTQL(strQuery, ppTqlQueryOption.ppNoExpansion, ppExecLocale.ppExecuteOnServer);
 
-                foreach (dynamic rw in (Haresult2 as dynamic))
+                foreach (dynamic rw in (SkillRows as dynamic))
                 {
                     // Add throws on a duplicate id, which ends the whole method through the catch
                     // below.
@@ -64,9 +64,9 @@ namespace APPToProcore
                 
                 strQuery =
                     "Select id,AllocationOf from PermanentScheduledAllocation"; 
-                var Haresult3 = Prj.ExecuteTQL(strQuery, ppTqlQueryOption.ppNoExpansion, ppExecLocale.ppExecuteOnServer);
+                var AllocationRows = Prj.ExecuteTQL(strQuery, ppTqlQueryOption.ppNoExpansion, ppExecLocale.ppExecuteOnServer);
 
-                foreach (dynamic rw in (Haresult3 as dynamic))
+                foreach (dynamic rw in (AllocationRows as dynamic))
                 {
                     AllocSkillLookup.Add(rw[0], rw[1]);
                 }

@@ -289,10 +289,10 @@ namespace APPToProcore
                 /* v15.1*/
                 RegistryKey Reg = Registry.CurrentUser.OpenSubKey(@"Software\Asta\Powerproject Teamplan\1.0\Paths7");
                 //open the key in read mode
-                //AES just appends a "\" if not on the end of the path
+                //AddEndSlash just appends a "\" if not on the end of the path
 
                 //V14 above becomes "1.0\Paths6"
-                string Path = AES(Reg.GetValue("CSharpAddinPath").ToString());//C#Addin Path
+                string Path = AddEndSlash(Reg.GetValue("CSharpAddinPath").ToString());//C#Addin Path
                 Reg.Close();
                 return Path;
             }
@@ -300,7 +300,7 @@ namespace APPToProcore
             {
                 ShowMessage(Err.Message, "Unable to read user registry - GetCSharpAddonsPath", MessageBoxButtons.OK, MessageBoxIcon.Stop);
                 //revert to Common App data as option not set
-                string Default = AES(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData)) + "Asta Powerproject\\Addons\\";
+                string Default = AddEndSlash(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData)) + "Asta Powerproject\\Addons\\";
                 // The "Asta Powerproject" folder is preferred. Version 15 or later switches to
                 // "Powerproject" only when the former is absent. The returned folder may still not
                 // exist.
@@ -308,7 +308,7 @@ namespace APPToProcore
                 {
                     //Needed for addins running against v15 or later
                     if (GetMajorVersion(App) >= 15)
-                        Default = AES(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData)) + "Powerproject\\Addons\\";
+                        Default = AddEndSlash(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData)) + "Powerproject\\Addons\\";
                 }
                 return Default;
             }
@@ -331,7 +331,7 @@ namespace APPToProcore
         /// <summary>
         /// Just appends a "\" if not on the completed path
         /// </summary>
-        private string AES(string Path)
+        private string AddEndSlash(string Path)
         {
             // Example: "C:\\Data" becomes "C:\\Data\\", and "C:\\Data\\" is unchanged. A null Path
             // throws.
@@ -596,7 +596,7 @@ namespace APPToProcore
             if (Path == string.Empty)
                 return string.Empty;
             else
-                return AES(Path);
+                return AddEndSlash(Path);
         }
         /// <summary>
         /// Create path from optional setting and standard

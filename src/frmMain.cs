@@ -159,8 +159,8 @@ namespace APPToProcore
         {
             try
             {
-                Version ExecutingAssemblyName = Assembly.GetExecutingAssembly().GetName().Version;
-                return ExecutingAssemblyName.Major.ToString() + "-" + ExecutingAssemblyName.Minor.ToString() + "-" + ExecutingAssemblyName.Build.ToString();
+                Version ExecutingAssemblyVersion = Assembly.GetExecutingAssembly().GetName().Version;
+                return ExecutingAssemblyVersion.Major.ToString() + "-" + ExecutingAssemblyVersion.Minor.ToString() + "-" + ExecutingAssemblyVersion.Build.ToString();
             }
             catch (Exception)
             {
@@ -321,17 +321,17 @@ namespace APPToProcore
             {
                 Shared.ST.Mirilio_ProjectID = 37;
 
-                var previousBackGrounds = TeamplanFuncs.GetAllPreviousExportRecords(tpPrj);
-                foreach (var prvExpBkgn in previousBackGrounds)
+                var previousExports = TeamplanFuncs.GetAllPreviousExportRecords(tpPrj);
+                foreach (var prvExport in previousExports)
                 {
                     // Records with ProcoreProjectID 0 were never exported, so they cannot
                     // conflict.
-                    if (prvExpBkgn.ProcoreProjectID == 0) continue; // don't test on empty records
-                    if ((prvExpBkgn.ProjectChartID == Shared.ST.Mirilio_ProjectID)
-                        && (prvExpBkgn.ProcoreProjectID != Shared.ST.PC_ProjectID)
+                    if (prvExport.ProcoreProjectID == 0) continue; // don't test on empty records
+                    if ((prvExport.ProjectChartID == Shared.ST.Mirilio_ProjectID)
+                        && (prvExport.ProcoreProjectID != Shared.ST.PC_ProjectID)
                         )
                     {
-                        LogInternal("This project was previously exported to a different Procore project", (prvExpBkgn.ProcoreProjectNumber + " : " + prvExpBkgn.ProcoreProjectID.ToString()), MessageType.eError);
+                        LogInternal("This project was previously exported to a different Procore project", (prvExport.ProcoreProjectNumber + " : " + prvExport.ProcoreProjectID.ToString()), MessageType.eError);
                         return;
                     }
                 }
