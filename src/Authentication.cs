@@ -307,13 +307,13 @@ namespace APPToProcore
         {
             // Sends an HTTP response to the browser.
             var response = context.Response;
-            string responseString = string.Format("<html><head><meta http-equiv='refresh' content='10;url=https://www.procore.com'></head><body>Login complete. Please close this window and return to the Powerproject addon.</body></html>");
+            string responseString = "<html><head><meta http-equiv='refresh' content='10;url=https://www.procore.com'></head><body>Login complete. Please close this window and return to the Powerproject addon.</body></html>";
             var buffer = Encoding.UTF8.GetBytes(responseString);
             response.ContentLength64 = buffer.Length;
             var responseOutput = response.OutputStream;
             // The write is not awaited. The continuation closes the stream and stops the listener
             // whether or not the write succeeded.
-            Task responseTask = responseOutput.WriteAsync(buffer, 0, buffer.Length).ContinueWith((task) =>
+            responseOutput.WriteAsync(buffer, 0, buffer.Length).ContinueWith((task) =>
             {
                 responseOutput.Close();
                 http.Stop();

@@ -73,9 +73,7 @@ namespace APPToProcore
                 }
             }
 
-            Teamplan.Project bslnPrj;
-
-            bslnPrj = null;
+            Teamplan.Project bslnPrj = null;
 
             // BslnProjects is indexed from 1, so the loop runs from 1 to Count inclusive.
             for (var i = 1; i <= Prj.BslnProjects.Count; i++)

@@ -134,7 +134,6 @@ namespace APPToProcore
         private static string BuildRefreshRequestBodyJSON()
         {
             StringBuilder sb = new StringBuilder();
-            sb.Clear();
             sb.Append("{");
             sb.Append("\"grant_type\": \"refresh_token\"");
             // The refresh token is inserted without JSON escaping, so it must not contain quotes
@@ -190,7 +189,6 @@ namespace APPToProcore
         private static string BuildRevokeRequestBodyJSON()
         {
             StringBuilder sb = new StringBuilder();
-            sb.Clear();
             sb.Append("{");
             // The token that is revoked is the current access token, not the refresh token.
             sb.Append("\"token\": \"" + Shared.ST.LastToken + "\"");

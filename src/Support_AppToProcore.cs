@@ -277,7 +277,7 @@ namespace APPToProcore
             // backslashes in the result are the ones the loop adds. Running this after the loop
             // would turn each added escape into " : ", e.g. a quote would come out as " : ""
             // instead of \". Example: C:\a"b becomes C: : a\"b.
-            textforJson = textforJson.Replace(@"\", " " + ":" + " ");
+            textforJson = textforJson.Replace(@"\", " : ");
 
             StrBldr.Clear();
             foreach (char ch in textforJson)
@@ -290,23 +290,23 @@ namespace APPToProcore
                         break;
 
                     case '\b':  //  8 - Backspace
-                        StrBldr.Append(@"" + '\\' + 'b');
+                        StrBldr.Append(@"\b");
                         break;
 
                     case '\t':  //  9 - Horizontal Tab
-                        StrBldr.Append(@"" + '\\' + 't');
+                        StrBldr.Append(@"\t");
                         break;
 
                      case '\n': // 10 - Line feed
-                        StrBldr.Append(@"" + '\\' + 'n');
+                        StrBldr.Append(@"\n");
                         break;
 
                     case '\f': // 12 - Form Fead
-                        StrBldr.Append(@"" + '\\' + 'f');
+                        StrBldr.Append(@"\f");
                         break;
 
                     case '\r': // 13 - Carriage Return
-                        StrBldr.Append(@"" + '\\' + 'r');
+                        StrBldr.Append(@"\r");
                         break;
 
                     // Vertical tab and every other character, including other control characters,
@@ -420,7 +420,7 @@ namespace APPToProcore
                 _Logs = null;
                 if (Settings_Internal != null) Settings_Internal.ListViewOutputControl = null;
             }
-            catch (Exception ex) { }
+            catch (Exception) { }
         }
 
 
@@ -477,7 +477,7 @@ namespace APPToProcore
                 }
             }
 
-            catch (Exception ex) { }
+            catch (Exception) { }
         }
         private delegate void ClearListview(bool ClearGroups = true);
         private void ClearDisplay(bool ClearGroups = true)

@@ -70,9 +70,6 @@ namespace APPToProcore
             List<long> LL = new List<long>();
 
             //Restrict to SCRUM SKILL levels
-            if (LL is null)
-                return LL.ToArray();
-
             if (DVar.GetType().IsArray)
             {
                 // Only allocations with an entry in AllocSkillLookup are kept; the rest are

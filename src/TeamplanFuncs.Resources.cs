@@ -32,7 +32,7 @@ namespace APPToProcore
                 var ResourceRows = Prj.ExecuteTQL(strQuery, ppTqlQueryOption.ppNoExpansion, ppExecLocale.ppExecuteOnServer);
                 int i = 0;
 
-                foreach (dynamic rw in (ResourceRows as dynamic))
+                foreach (dynamic rw in ResourceRows)
                 {
                     Resource_pc resource = new Resource_pc();
                     // Columns are read by position, so the order id, Name in the select text must
@@ -51,7 +51,7 @@ namespace APPToProcore
                 strQuery = "Select id,Player from PermResourceSkill";
                 var SkillRows = Prj.ExecuteTQL(strQuery, ppTqlQueryOption.ppNoExpansion, ppExecLocale.ppExecuteOnServer);
 
-                foreach (dynamic rw in (SkillRows as dynamic))
+                foreach (dynamic rw in SkillRows)
                 {
                     // Add throws on a duplicate id, which ends the whole method through the catch
                     // below.
@@ -66,7 +66,7 @@ namespace APPToProcore
                     "Select id,AllocationOf from PermanentScheduledAllocation"; 
                 var AllocationRows = Prj.ExecuteTQL(strQuery, ppTqlQueryOption.ppNoExpansion, ppExecLocale.ppExecuteOnServer);
 
-                foreach (dynamic rw in (AllocationRows as dynamic))
+                foreach (dynamic rw in AllocationRows)
                 {
                     AllocSkillLookup.Add(rw[0], rw[1]);
                 }

@@ -111,7 +111,7 @@ namespace APPToProcore
                 // This runs even when an exception stopped the checks partway, so the project is
                 // never left dismounted after a field was added.
                 Prj.Mount();
-                CurrentView = ((dynamic)Prj.ObjectFromID(CurrentViewId)).Open(37);//37==ppGanttView
+                CurrentView = Prj.ObjectFromID(CurrentViewId).Open(37);//37==ppGanttView
                 // The view is read back from Prj.CurrentView because the result of Open is only
                 // used for its side effect.
                 CurrentView = Prj.CurrentView as Teamplan.BarChartView;

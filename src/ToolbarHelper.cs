@@ -320,12 +320,11 @@ namespace APPToProcore
             // Null App, or an empty version string, is treated as version 14. Example: "15.2.1"
             // gives 15.
             if (App == null) return 14;
-            string VersionNo = App?.Version; //v12,13,14,15 supported by App.Version
+            string VersionNo = App.Version; //v12,13,14,15 supported by App.Version
             if (string.IsNullOrEmpty(VersionNo)) return 14;
             string[] Items = VersionNo.Split('.');
             // The first segment must parse as a 16-bit integer, or this throws.
-            int Ver = System.Convert.ToInt16(Items[0].ToString());
-            return Ver;
+            return System.Convert.ToInt16(Items[0]);
         }
 
         /// <summary>
@@ -520,9 +519,8 @@ namespace APPToProcore
                 if (tab.Name == Name)
                     return tab;
             //Else create new
-            RibbonTab Tabby = null;
             // Count is passed as the position so that the new tab goes after the existing ones.
-            Tabby = App.CommandBars.Item(0).RibbonTabs.Add(App.CommandBars.Item(0).RibbonTabs.Count);
+            RibbonTab Tabby = App.CommandBars.Item(0).RibbonTabs.Add(App.CommandBars.Item(0).RibbonTabs.Count);
             Tabby.Name = Name;
             Tabby.Visible = true;
             return Tabby;
@@ -626,8 +624,7 @@ namespace APPToProcore
         {
             if (!Path.EndsWith("\\"))
                 return Path;
-            string Result = Path.Substring(0, Path.Length - 1);
-            return Result;
+            return Path.Substring(0, Path.Length - 1);
         }
 
         /// <summary>

@@ -264,7 +264,6 @@ namespace APPToProcore
             if (LSV == null) return;
 
             StringBuilder sb = new StringBuilder();
-            string Tabs = string.Empty;
 
             foreach (ListViewItem row in LSV.Items)
             {
@@ -273,8 +272,6 @@ namespace APPToProcore
                     sb.Append(row.SubItems[i].Text + "\t");
                 sb.Append(Environment.NewLine);
             }
-
-            if (Tabs.Length > 0) Tabs.Remove(Tabs.Length - 1, 1);
 
             // SetText refuses an empty string, so an empty log copies nothing.
             if (sb.Length > 0) Clipboard.SetText(sb.ToString());
